@@ -54,7 +54,7 @@ namespace OC_4lab.Tests
             var output = new StringWriter();
             Console.SetOut(output);
 
-            Program.PushInfoToStack();
+            Assert.True(System.Threading.Tasks.Task.Run(Program.PushInfoToStack).Wait(5000));
 
             Assert.Equal(Program.N, Program.stack.Count);
             Assert.Contains("был отменен", output.ToString());
