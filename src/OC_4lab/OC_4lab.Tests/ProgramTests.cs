@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace OC_4lab.Tests
@@ -54,7 +55,7 @@ namespace OC_4lab.Tests
             var output = new StringWriter();
             Console.SetOut(output);
 
-            Assert.True(System.Threading.Tasks.Task.Run(Program.PushInfoToStack).Wait(5000));
+            Assert.True(Task.Run(Program.PushInfoToStack).Wait(5000));
 
             Assert.Equal(Program.N, Program.stack.Count);
             Assert.Contains("был отменен", output.ToString());
