@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -47,7 +48,7 @@ namespace OC_4lab.Tests
         }
 
         [Fact]
-        public void WriterStopsWhenStackHoldsN()
+        public void WriterWaitsForSemaphoreAndStopsWhenStackHoldsN()
         {
             Program.stack = new Stack<TaskInfo>();
             for (int n = 0; n < Program.N - 1; n++)
@@ -55,7 +56,14 @@ namespace OC_4lab.Tests
             var output = new StringWriter();
             Console.SetOut(output);
 
-            Assert.True(Task.Run(Program.PushInfoToStack).Wait(5000));
+            var semaphore = (Semaphore)typeof(Program).GetField("semaphore", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            //пока семафор занят, писатель не трогает стек
+            semaphore.WaitOne();
+            var writer = Task.Run(Program.PushInfoToStack);
+            Thread.Sleep(500);
+            Assert.Equal(Program.N - 1, Program.stack.Count);
+            semaphore.Release();
+            Assert.True(writer.Wait(5000));
 
             Assert.Equal(Program.N, Program.stack.Count);
             Assert.Contains("был отменен", output.ToString());

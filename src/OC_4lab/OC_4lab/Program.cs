@@ -14,14 +14,14 @@ namespace OC_4lab
         public const int N = 1000;
 
         // cемафор преграждает доступ в стэку
-        static Semaphore semaphore = new Semaphore(4, 4); // Первый уровень означает, что 4 задачи имеет доступ к стеку. Второй - 4 задачи разрешает открыть семафор
+        static Semaphore semaphore = new Semaphore(1, 1); // Первый уровень означает, что 1 задача имеет доступ к стеку. Второй - 1 задача разрешает открыть семафор
                                                           //прототип Semaphore(int InitialCount, int MaximalCount)
                                                           //InitialCount - количество свободных слотов. 
                                                           //MaximalCount - максимальное число слотов
 
         public static int i = 0; //номер записи в стеке
 
-        public static Random random = new Random(); //для случайной задержки
+        public static Random random = Random.Shared; //для случайной задержки
 
         static void Main(string[] args)
         {
