@@ -59,7 +59,7 @@ namespace OC_4lab.Tests
             var semaphore = (Semaphore)typeof(Program).GetField("semaphore", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             //пока семафор занят, писатель не трогает стек
             semaphore.WaitOne();
-            var writer = Task.Run(Program.PushInfoToStack);
+            var writer = Task.Factory.StartNew(Program.PushInfoToStack, TaskCreationOptions.LongRunning);
             Thread.Sleep(500);
             Assert.Equal(Program.N - 1, Program.stack.Count);
             semaphore.Release();
