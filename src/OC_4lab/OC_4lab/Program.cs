@@ -19,7 +19,7 @@ namespace OC_4lab
                                                           //InitialCount - количество свободных слотов. 
                                                           //MaximalCount - максимальное число слотов
 
-        public static int i = 0; //номер записи в стеке
+        public static int recordNumber = 0; //номер записи в стеке
 
         public static Random random = Random.Shared; //для случайной задержки
 
@@ -100,8 +100,8 @@ namespace OC_4lab
                 }
                 else
                 {
-                    TaskInfo info = new TaskInfo(Task.CurrentId ?? 0, i);
-                    i++;
+                    TaskInfo info = new TaskInfo(Task.CurrentId ?? 0, recordNumber);
+                    recordNumber++;
 
                     stack.Push(info);
 
